@@ -1,3 +1,4 @@
+using ConnectorLib.Common;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -103,7 +104,7 @@ namespace ConnectorLib
             }
             catch (Exception ex)
             {
-                Log.Error(ex);
+                Log.Exception(ex, ex.Message);
             }
         }
 

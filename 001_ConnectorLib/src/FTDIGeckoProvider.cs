@@ -1,3 +1,4 @@
+using ConnectorLib.Common;
 using FTD2XX_NET;
 using System;
 using System.Management;
@@ -57,6 +58,7 @@ namespace ConnectorLib
 			_ftdi.SetEventNotification(1u, _wait_rx);
 			_ftdi.SetEventNotification(2u, _wait_modem);
 			_connect_loop = Task.Factory.StartNew(ConnectLoop, TaskCreationOptions.LongRunning);
+			_read_loop = Task.Factory.StartNew(ReadLoop, TaskCreationOptions.LongRunning);
 		}
 
 		/// <summary>
@@ -171,7 +173,7 @@ namespace ConnectorLib
 				{
 					// Any exception ends this pass, and the outer loop tries to open the device
 					// again unless quitting.
-					Log.Debug(e);
+					Log.Debug(e.ToString());
 				}
 			}
 		}
@@ -204,7 +206,7 @@ namespace ConnectorLib
 				}
 				catch (Exception e)
 				{
-					Log.Debug(e);
+					Log.Debug(e.ToString());
 				}
 			}
 		}

@@ -24,6 +24,8 @@ namespace ConnectorLib
         public WebsocketConnector(string url)
         {
             _socket = new WebSocket(url);
+            _socket.OnMessage += _socket_OnMessage;
+            _socket.OnClose += _socket_OnClose;
         }
 
         public IBatchWriteContext OpenBatchWriteContext()
@@ -82,7 +84,7 @@ namespace ConnectorLib
         {
             var id = NextID;
             // The command type comes from the runtime value, so writing a null string throws.
-            var type = GetCommandType(value);
+            var type = GetCommandType(value, true);
             var block = new WebsocketBlock<T>(id, type){Field = field, Value = value};
             return WriteBlock(block);
         }
@@ -92,11 +94,13 @@ namespace ConnectorLib
             var id = NextID;
             var type = GetCommandType(typeof(T));
             var block = new WebsocketBlock<T>(id, type){Field = field};
+            // The event is in place before the block is sent, so a response that comes back at
+            // once finds it.
+            _response_events.Put(id, new ManualResetEvent(false));
             if (WriteBlock(block))
             {
                 // Blocks with no timeout until the event for this ID is set by whatever handles
                 // the response. A missing response, or one that is not a T, yields default(T).
-                _response_events.Put(id, new ManualResetEvent(false));
                 _response_events[id].WaitOne();
                 try {
                     return (T)_response_values[id];

@@ -25,7 +25,7 @@ namespace ConnectorLib.Testing
         public bool SendMessage(string message)
         {
             OnMessage?.Invoke(this, message);
-            return false;
+            return true;
         }
 
         public event EventHandler<string> OnMessage;
