@@ -1,9 +1,11 @@
 // Uses the libraries as a caller would. The first argument picks the part:
 //   gecko                              the USB Gecko cable (the stand-in driver loops bytes back)
 //   websocket URL                      a game behind the websocket stand-in listening at URL
+//   auth USERNAME EMAIL PASSWORD       sign up, then sign in (the Cognito stand-in keeps users in memory)
 using System;
 using System.Threading;
 using ConnectorLib;
+using EmoTracker.Cloud.Authentication;
 
 switch (args.Length > 0 ? args[0] : "")
 {
@@ -13,8 +15,11 @@ switch (args.Length > 0 ? args[0] : "")
     case "websocket" when args.Length == 2:
         Websocket(args[1]);
         break;
+    case "auth" when args.Length == 4:
+        Auth(args[1], args[2], args[3]);
+        break;
     default:
-        Console.WriteLine("usage: gecko | websocket URL");
+        Console.WriteLine("usage: gecko | websocket URL | auth USERNAME EMAIL PASSWORD");
         return 1;
 }
 return 0;
@@ -52,4 +57,15 @@ static void Websocket(string url)
     Console.WriteLine($"read score: {game.ReadValue<long>("score")}");
     Console.WriteLine($"read name: {game.ReadValue<string>("name")}");
     Console.WriteLine($"send message: {game.SendMessage("hello from the example")}");
+}
+
+static void Auth(string username, string email, string password)
+{
+    var registration = new RegistrationFlow { Username = username, Email = email, Password = password };
+    Console.WriteLine($"register {username}: {registration.Register().Result}");
+
+    var login = new AuthenticationFlow { Username = username, Password = password };
+    Console.WriteLine($"sign in with the password: {login.Login().Result}");
+    login.Password = password + "-wrong";
+    Console.WriteLine($"sign in with a wrong password: {login.Login().Result}");
 }

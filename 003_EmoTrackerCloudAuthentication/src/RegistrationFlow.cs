@@ -49,6 +49,7 @@ namespace EmoTracker.Cloud.Authentication
             try
             {
                 await CognitoAuthEnvironment.UserPool.SignUpAsync(Username, Password, attrs, validations);
+                return true;
             }
             catch(UsernameExistsException)
             {
