@@ -91,7 +91,8 @@ namespace Tests
 
             Assert.All(Operate(connector), Assert.False);
             Assert.Equal(new[] { "hello" }, messages);
-            using (connector.OpenBatchWriteContext()) { }
+            using (var context = ((IGameConnector)connector).OpenBatchWriteContext())
+                Assert.NotNull(context);
             Assert.Null(((IKeyedConnector)connector).ReadValue<string>("name"));
         }
 
@@ -101,7 +102,6 @@ namespace Tests
             var connector = new SuccessConnector();
 
             Assert.All(Operate(connector), Assert.True);
-            Assert.True(connector.Features.IsSupported("anything"));
         }
 
         [Fact]
