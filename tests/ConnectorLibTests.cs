@@ -94,6 +94,8 @@ namespace Tests
             using (var context = ((IGameConnector)connector).OpenBatchWriteContext())
                 Assert.NotNull(context);
             Assert.Null(((IKeyedConnector)connector).ReadValue<string>("name"));
+            Assert.Null(((I8BitConnector)connector).ReadByte(0x10));
+            Assert.Null(((I16BitConnector)connector).ReadWord(0x10));
         }
 
         [Fact]
@@ -176,6 +178,8 @@ namespace Tests
         [Fact]
         public void GeckoProvider_ConnectsAndReadsBackWhatItWrote()
         {
+            var logger = new RecordingLogger();
+            Log.Logger = logger;
             // Another handle holds the cable until the provider is being listened to.
             var other = new FTDI();
             Assert.Equal(FTDI.FT_STATUS.FT_OK, other.OpenBySerialNumber("GECKUSB0"));
@@ -192,12 +196,17 @@ namespace Tests
             var data = new byte[3];
             Assert.True(gecko.TryRead(data));
             Assert.Equal(new byte[] { 1, 2, 3 }, data);
+            Assert.True(SpinWait.SpinUntil(() => logger.Lines.Any(line => line.Contains("got an RX signal")), 5000));
 
             Assert.True(gecko.TryWrite(new byte[] { 4, 5 }));
             Assert.False(gecko.TryRead(new byte[4], out uint count));
             Assert.Equal(2u, count);
+            Assert.True(gecko.TryWrite(new byte[] { 6 }));
+            Assert.True(gecko.TryRead(new byte[4], true, out count));
+            Assert.Equal(1u, count);
 
             gecko.Dispose();
+            Log.Logger = null;
             Assert.True(statuses.TryTake(out status, 5000));
             Assert.Equal(ConnectionStatus.Disconnected, status);
         }

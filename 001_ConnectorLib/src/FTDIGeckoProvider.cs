@@ -54,9 +54,6 @@ namespace ConnectorLib
 
 		public FTDIGeckoProvider()
 		{
-			_ftdi.SetBaudRate(9600u);
-			_ftdi.SetEventNotification(1u, _wait_rx);
-			_ftdi.SetEventNotification(2u, _wait_modem);
 			_connect_loop = Task.Factory.StartNew(ConnectLoop, TaskCreationOptions.LongRunning);
 			_read_loop = Task.Factory.StartNew(ReadLoop, TaskCreationOptions.LongRunning);
 		}
@@ -101,10 +98,13 @@ namespace ConnectorLib
 		/// </summary>
 		private void Disconnect()
 		{
+			// Only a device that was open is reported, so a disconnect that was already reported
+			// is not reported again.
+			bool wasOpen = _ftdi.IsOpen;
 			try
 			{
 				// Close can throw when the device is already gone. Swallowing it lets the
-				// Disconnected event always fire.
+				// Disconnected event still fire.
 				_ftdi.Close();
 			}
 			catch
@@ -112,6 +112,7 @@ namespace ConnectorLib
 				//Already disconnected.
 			}
 
+			if (!wasOpen) return;
 			this.ConnectionStatusChanged?.Invoke(this, (ConnectionStatus.Disconnected, string.Empty));
 			Log.Message($"{nameof(FTDIGeckoProvider)} disconnected from device GECKUSB0/*.");
 		}
@@ -150,11 +151,21 @@ namespace ConnectorLib
 					this.ConnectionStatusChanged?.Invoke(this, (ConnectionStatus.Connected, string.Empty));
 					Log.Message($"{nameof(FTDIGeckoProvider)} connected to device GECKUSB0/*.");
 
-					GeckoInit();
+					if (!GeckoInit())
+					{
+						// GeckoInit has closed the device; wait as for an absent cable, then reopen.
+						await Task.Delay(TimeSpan.FromSeconds(1.0));
+						continue;
+					}
+
+					// The driver takes these settings only on an open device, so each open sets them.
+					_ftdi.SetBaudRate(9600u);
+					_ftdi.SetEventNotification(1u, _wait_rx);
+					_ftdi.SetEventNotification(2u, _wait_modem);
 
 					// Dispose sets this handle after raising _quitting, so a blocked wait returns
-					// and the loop ends instead of hanging.
-					while (!_quitting && _wait_modem.WaitOne())
+					// and the loop ends instead of hanging, without reporting the disconnect again.
+					while (!_quitting && _wait_modem.WaitOne() && !_quitting)
 					{
 						if (!_ftdi.IsOpen)
 						{
@@ -250,13 +261,13 @@ namespace ConnectorLib
 		}
 
 		/// <summary>
-		/// Attempts to read 'length' bytes from the device, and returns true if the buffer was completely filled, and returns how many bytes were actually read.
+		/// Attempts to read 'length' bytes from the device, and returns true if the buffer was completely filled (or, with allowPartial, if the read succeeded), and returns how many bytes were actually read.
 		/// </summary>
 		public bool TryRead(byte[] data, bool allowPartial, out uint bytesRead)
 		{
-			// True only when the read succeeds and fills all of data. A 4-byte buffer that gets 3
-			// bytes returns false with bytesRead 3.
-			return _ftdi.Read(data, checked((uint)data.Length), out bytesRead) == FTDI.FT_STATUS.FT_OK && bytesRead == data.Length;
+			// Without allowPartial, true only when the read succeeds and fills all of data. A
+			// 4-byte buffer that gets 3 bytes returns false with bytesRead 3.
+			return _ftdi.Read(data, checked((uint)data.Length), out bytesRead) == FTDI.FT_STATUS.FT_OK && (allowPartial || bytesRead == data.Length);
 		}
 
 		public event EventHandler<GeckoData> OnDataReceived;

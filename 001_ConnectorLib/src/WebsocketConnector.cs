@@ -46,10 +46,10 @@ namespace ConnectorLib
 
         /// <summary>
         /// Static, so one counter is shared by every connector instance. Being uint, it wraps to 0
-        /// after uint.MaxValue.
+        /// after uint.MaxValue. The increment is atomic, so concurrent requests get distinct IDs.
         /// </summary>
         private static uint _next_id = 0;
-        private static uint NextID => _next_id++;
+        private static uint NextID => Interlocked.Increment(ref _next_id) - 1;
 
         /// <summary>
         /// Accepts either a value (writes) or a Type object (reads). Comparing typeof(X) with value
@@ -96,20 +96,37 @@ namespace ConnectorLib
             var block = new WebsocketBlock<T>(id, type){Field = field};
             // The event is in place before the block is sent, so a response that comes back at
             // once finds it.
-            _response_events.Put(id, new ManualResetEvent(false));
+            var ready = new ManualResetEvent(false);
+            lock (_response_events) _response_events.Put(id, ready);
             if (WriteBlock(block))
             {
                 // Blocks with no timeout until the event for this ID is set by whatever handles
                 // the response. A missing response, or one that is not a T, yields default(T).
-                _response_events[id].WaitOne();
+                ready.WaitOne();
                 try {
-                    return (T)_response_values[id];
+                    lock (_response_events) return (T)_response_values[id];
                 } catch {
                     return default(T);
+                } finally {
+                    ForgetResponse(id);
                 }
             }
             
+            ForgetResponse(id);
             return default;
+        }
+
+        /// <summary>
+        /// Drops the wait event and the stored response of a finished read.
+        /// </summary>
+        private void ForgetResponse(uint id)
+        {
+            lock (_response_events)
+            {
+                _response_events[id].Dispose();
+                _response_events.Remove(id);
+                _response_values.Remove(id);
+            }
         }
 
         private bool WriteBlock<T>(WebsocketBlock<T> block)

@@ -41,10 +41,14 @@ namespace FTD2XX_NET
             return FT_STATUS.FT_OK;
         }
 
-        public FT_STATUS SetBaudRate(uint baudRate) => FT_STATUS.FT_OK;
+        /// <summary>
+        /// Like the other settings, taken only while this handle has the cable open.
+        /// </summary>
+        public FT_STATUS SetBaudRate(uint baudRate) => IsOpen ? FT_STATUS.FT_OK : FT_STATUS.FT_DEVICE_NOT_OPENED;
 
         public FT_STATUS SetEventNotification(uint eventMask, EventWaitHandle eventHandle)
         {
+            if (!IsOpen) return FT_STATUS.FT_DEVICE_NOT_OPENED;
             lock (_events) _events[eventMask] = eventHandle;
             return FT_STATUS.FT_OK;
         }

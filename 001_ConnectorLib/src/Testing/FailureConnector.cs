@@ -160,7 +160,7 @@ namespace ConnectorLib.Testing
         /// </summary>
         public IFeatureAware Features { get; } = new AllFeatures();
 
-        public byte? ReadByte(ulong address) => (byte)0;
+        public byte? ReadByte(ulong address) => null;
 
         /// <summary>
         /// The 0 stored in value is never meaningful, because the call always returns false.
@@ -175,7 +175,7 @@ namespace ConnectorLib.Testing
 
         public bool Write8(ulong address, byte value) => false;
 
-        public ushort? ReadWord(ulong address) => (ushort)0;
+        public ushort? ReadWord(ulong address) => null;
 
         public bool Read16(ulong address, out ushort value)
         {

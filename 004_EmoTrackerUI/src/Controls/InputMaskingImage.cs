@@ -23,9 +23,10 @@ namespace EmoTracker.UI.Controls
                 int y = Math.Min((int)((hitTestParameters.HitPoint.Y / ActualHeight) * source.PixelHeight), source.PixelHeight - 1);
 
                 byte[] pixels = new byte[4];
-                source.CopyPixels(new System.Windows.Int32Rect(x, y, 1, 1), pixels, 4, 0);
+                new System.Windows.Media.Imaging.FormatConvertedBitmap(source, PixelFormats.Bgra32, null, 0).CopyPixels(new System.Windows.Int32Rect(x, y, 1, 1), pixels, 4, 0);
 
-                // The fourth of the four bytes copied for the pixel is taken as alpha.
+                // The pixel is copied as BGRA whatever the source's format, so the fourth byte is
+                // alpha.
                 var alpha = pixels[3];
                 return alpha >= 10 ? new PointHitTestResult(this, hitTestParameters.HitPoint) : null;
             }
