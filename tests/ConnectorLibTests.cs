@@ -190,7 +190,6 @@ namespace Tests
 
             Assert.True(statuses.TryTake(out var status, 5000));
             Assert.Equal(ConnectionStatus.Connected, status);
-            Thread.Sleep(200); // the provider purges the cable's buffers right after Connected
 
             Assert.True(gecko.TryWrite(new byte[] { 1, 2, 3 }));
             var data = new byte[3];

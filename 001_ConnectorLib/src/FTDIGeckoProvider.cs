@@ -148,9 +148,6 @@ namespace ConnectorLib
 						continue;
 					}
 
-					this.ConnectionStatusChanged?.Invoke(this, (ConnectionStatus.Connected, string.Empty));
-					Log.Message($"{nameof(FTDIGeckoProvider)} connected to device GECKUSB0/*.");
-
 					if (!GeckoInit())
 					{
 						// GeckoInit has closed the device; wait as for an absent cable, then reopen.
@@ -162,6 +159,11 @@ namespace ConnectorLib
 					_ftdi.SetBaudRate(9600u);
 					_ftdi.SetEventNotification(1u, _wait_rx);
 					_ftdi.SetEventNotification(2u, _wait_modem);
+
+					// Reported once the buffers are purged, so what a listener sends on Connected is
+					// not purged with them.
+					this.ConnectionStatusChanged?.Invoke(this, (ConnectionStatus.Connected, string.Empty));
+					Log.Message($"{nameof(FTDIGeckoProvider)} connected to device GECKUSB0/*.");
 
 					// Dispose sets this handle after raising _quitting, so a blocked wait returns
 					// and the loop ends instead of hanging, without reporting the disconnect again.
