@@ -33,7 +33,7 @@ static void Gecko()
         return;
     }
     Console.WriteLine("connected");
-    Thread.Sleep(100); // the provider purges the cable's buffers right after it connects
+    Thread.Sleep(100); // Connected turns true on open; the provider purges the cable's buffers just after
 
     byte[] sent = { 0x01, 0x02, 0xFE, 0xFF };
     Console.WriteLine($"write {sent.Length} bytes: {gecko.TryWrite(sent)}");

@@ -185,13 +185,17 @@ namespace Tests
             Assert.Equal(FTDI.FT_STATUS.FT_OK, other.OpenBySerialNumber("GECKUSB0"));
             var gecko = new FTDIGeckoProvider();
             var statuses = new BlockingCollection<ConnectionStatus>();
-            gecko.ConnectionStatusChanged += (_, e) => statuses.Add(e.status);
+            gecko.ConnectionStatusChanged += (_, e) =>
+            {
+                // A listener writes as soon as it hears Connected.
+                if (e.status == ConnectionStatus.Connected) gecko.TryWrite(new byte[] { 1, 2, 3 });
+                statuses.Add(e.status);
+            };
             other.Close();
 
             Assert.True(statuses.TryTake(out var status, 5000));
             Assert.Equal(ConnectionStatus.Connected, status);
 
-            Assert.True(gecko.TryWrite(new byte[] { 1, 2, 3 }));
             var data = new byte[3];
             Assert.True(gecko.TryRead(data));
             Assert.Equal(new byte[] { 1, 2, 3 }, data);
