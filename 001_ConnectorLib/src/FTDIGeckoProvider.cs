@@ -75,7 +75,7 @@ namespace ConnectorLib
 			}
 
 			Log.Message($"{nameof(FTDIGeckoProvider)} is purging the RX buffer for device GECKUSB0/*.");
-			s = _ftdi.Purge(1u);
+			s = _ftdi.Purge(FTDI.FT_PURGE.FT_PURGE_RX);
 			if (s != FTDI.FT_STATUS.FT_OK)
 			{
 				Disconnect();
@@ -83,7 +83,7 @@ namespace ConnectorLib
 			}
 
 			Log.Message($"{nameof(FTDIGeckoProvider)} is purging the TX buffer for device GECKUSB0/*.");
-			s = _ftdi.Purge(2u);
+			s = _ftdi.Purge(FTDI.FT_PURGE.FT_PURGE_TX);
 			if (s != FTDI.FT_STATUS.FT_OK)
 			{
 				Disconnect();
@@ -138,7 +138,7 @@ namespace ConnectorLib
 				{
 					Log.Debug($"{nameof(FTDIGeckoProvider)} is attempting to open device GECKUSB0/*.");
 					FTDI.FT_STATUS s = _ftdi.OpenBySerialNumber("GECKUSB0");
-					if ((int)s != (int)FTDI.FT_STATUS.FT_OK)
+					if (s != FTDI.FT_STATUS.FT_OK)
 					{
 						// Waiting one second before retrying keeps an absent cable from spinning
 						// this thread.
@@ -157,8 +157,8 @@ namespace ConnectorLib
 
 					// The driver takes these settings only on an open device, so each open sets them.
 					_ftdi.SetBaudRate(9600u);
-					_ftdi.SetEventNotification(1u, _wait_rx);
-					_ftdi.SetEventNotification(2u, _wait_modem);
+					_ftdi.SetEventNotification(FTDI.FT_EVENTS.FT_EVENT_RXCHAR, _wait_rx);
+					_ftdi.SetEventNotification(FTDI.FT_EVENTS.FT_EVENT_MODEM_STATUS, _wait_modem);
 
 					// Reported once the buffers are purged, so what a listener sends on Connected is
 					// not purged with them.

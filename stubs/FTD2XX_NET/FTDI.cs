@@ -17,8 +17,19 @@ namespace FTD2XX_NET
             FT_DEVICE_NOT_OPENED
         }
 
+        public static class FT_PURGE
+        {
+            public const byte FT_PURGE_RX = 1;
+            public const byte FT_PURGE_TX = 2;
+        }
+
+        public static class FT_EVENTS
+        {
+            public const uint FT_EVENT_RXCHAR = 1;
+            public const uint FT_EVENT_MODEM_STATUS = 2;
+        }
+
         private const string SerialNumber = "GECKUSB0";
-        private const uint Rx = 1;
 
         /// <summary>
         /// The cable's RX buffer, and the handle that has the cable open.
@@ -53,16 +64,16 @@ namespace FTD2XX_NET
             return FT_STATUS.FT_OK;
         }
 
-        public FT_STATUS ResetDevice() => Purge(Rx);
+        public FT_STATUS ResetDevice() => Purge(FT_PURGE.FT_PURGE_RX);
 
         /// <summary>
-        /// Mask 1 empties the RX buffer. Written bytes are looped straight back to RX, so the TX
-        /// buffer (mask 2) never holds any.
+        /// FT_PURGE_RX empties the RX buffer. Written bytes are looped straight back to RX, so the
+        /// TX buffer (FT_PURGE_TX) never holds any.
         /// </summary>
         public FT_STATUS Purge(uint purgeMask)
         {
             if (!IsOpen) return FT_STATUS.FT_DEVICE_NOT_OPENED;
-            if ((purgeMask & Rx) != 0)
+            if ((purgeMask & FT_PURGE.FT_PURGE_RX) != 0)
                 lock (_rx) _rx.Clear();
             return FT_STATUS.FT_OK;
         }
@@ -90,7 +101,7 @@ namespace FTD2XX_NET
             lock (_rx) _rx.AddRange(dataBuffer[..numBytesToWrite]);
             numBytesWritten = (uint)numBytesToWrite;
             lock (_events)
-                if (_events.TryGetValue(Rx, out var rx)) rx.Set();
+                if (_events.TryGetValue(FT_EVENTS.FT_EVENT_RXCHAR, out var rx)) rx.Set();
             return FT_STATUS.FT_OK;
         }
 
