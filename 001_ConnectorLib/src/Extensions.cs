@@ -134,7 +134,7 @@ namespace ConnectorLib
 
         public static ushort SwapBytes(this ushort x)
         {
-            return (ushort)((((x >> 8) | (x << 8)) & 0xFFFF));
+            return (ushort)(((x >> 8) | (x << 8)) & 0xFFFF);
         }
 
         public static uint SwapBytes(this uint x)

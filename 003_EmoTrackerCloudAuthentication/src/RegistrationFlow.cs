@@ -34,8 +34,8 @@ namespace EmoTracker.Cloud.Authentication
         }
 
         public bool Submittable => (!string.IsNullOrWhiteSpace(Username)
-            && (!string.IsNullOrWhiteSpace(Email)
-            && (!string.IsNullOrWhiteSpace(Password))));
+            && !string.IsNullOrWhiteSpace(Email)
+            && !string.IsNullOrWhiteSpace(Password));
 
         public async Task<bool> Register()
         {

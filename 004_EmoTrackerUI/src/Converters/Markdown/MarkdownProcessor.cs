@@ -18,7 +18,7 @@ namespace EmoTracker.UI.Converters.Markdown
         /// paragraph. Null is returned when the HTML cannot be loaded as XML or the styling step
         /// throws.
         /// </summary>
-        public static System.Windows.Documents.FlowDocument AsFlowDocument(string markdown)
+        public static FlowDocument AsFlowDocument(string markdown)
         {
             if (!String.IsNullOrWhiteSpace(markdown))
             {
@@ -246,7 +246,7 @@ namespace EmoTracker.UI.Converters.Markdown
 
                 // Throws when there is no current application or main window; the outer catch then
                 // returns null.
-                flowDocument.FontFamily = (System.Windows.Application.Current.MainWindow.FontFamily);
+                flowDocument.FontFamily = Application.Current.MainWindow.FontFamily;
 
                 flowDocument.FontSize = 10;
                 flowDocument.Foreground = new SolidColorBrush(Colors.WhiteSmoke);
